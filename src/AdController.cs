@@ -23,7 +23,7 @@ public class AdController : MonoBehaviour
 	/// </summary>
 	private string configText = "_||MYVER:1.0||PROMO:0||SPLIT:0||OPGAM:0||MAINM:1CHART1,RVMOB2||BETLV:0||INGAM:0||GAMOV:2CHART1||";
 	public float myVersion = 1.0f;
-	private string configFileUrl = "http://adconfig.example/progs/adcontroller/";
+	public string configFileUrl = "http://adconfig.example/progs/adcontroller/";
 	private string promoTextureUrl = "http://adconfig.example/progs/adcontroller/";
 	public string gameName = string.Empty;
 	public bool masterEnable = true; // true: Enable AdController functions, false: Disable AdController functions
@@ -136,12 +136,13 @@ public class AdController : MonoBehaviour
 				good_end = asNetworkConfigText.IndexOf("||", good_start+8);
 				tmp = UnityBuiltins.parseFloat( asNetworkConfigText.Substring(good_start+8, good_end-good_start-8) );
 				// The cache is replaced only when the built-in version is newer; an equal or newer
-				// cached version is kept.
+				// cached version is kept and used.
 				if ( myVersion > tmp ) { // only update if local version is old
 					PlayerPrefs.SetString("configText", configText); // local store original text
 					dirty = true;
 					myDebug("configText: nyere versjon (default) er oppdaget, gammel lagret overskrives med ny");
 				}
+				else configText = asNetworkConfigText;
 			}
 			else {
 				PlayerPrefs.SetString("configText", configText); // local store original text

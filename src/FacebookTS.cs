@@ -216,9 +216,10 @@ public class FacebookTS : MonoBehaviour
 	public virtual void facebookLogin()
 	{
 		Debug.Log("Successfully logged in to Facebook");
-		// doFBFeedOnLogin is never cleared, so every later session opening posts again.
+		// Cleared on use, so a later session opening does not post the old message again.
 		if (doFBFeedOnLogin)
 		{
+			doFBFeedOnLogin = false;
 			fbPostMessage();
 		}
 	}

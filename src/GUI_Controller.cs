@@ -508,7 +508,7 @@ public class GUI_Controller : MonoBehaviour {
 	
 	public void timeoutRequester(String info) {
 		AudioController.Play ("Popup");
-		setLabelText("Panel-TimeoutRequester/Label", info);
+		setLabelText("Panel-timeoutRequester/Label", info);
 		showHideItem("Panel-timeoutRequester", true);
 		showHideItem("Panel-BGBlack", true);
 		
