@@ -34,15 +34,18 @@ namespace Tests
 			Scene.Build(scene, adConfig);
 		}
 
-		/// <summary>Statics start as they do when the app starts.</summary>
+		/// <summary>The statics of the game and the stand-ins as the app starts, taken before any test.</summary>
+		static readonly (FieldInfo field, object value)[] initial = typeof(Commands).Assembly.GetTypes()
+			.Where(t => (t.Namespace == null || t.Namespace == "Prime31") && !t.IsGenericTypeDefinition)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null))).ToArray();
+
 		static void ResetStatics()
 		{
-			foreach (Type type in typeof(Commands).Assembly.GetTypes().Where(t => t.Namespace == null || t.Namespace == "Prime31"))
+			foreach (var (field, value) in initial)
 			{
-				FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral).ToArray();
-				if (type.IsGenericTypeDefinition || fields.Any(f => f.IsInitOnly)) continue;
-				foreach (FieldInfo f in fields) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-				type.TypeInitializer?.Invoke(null, null);
+				field.SetValue(null, value);
+				if (value is System.Collections.ICollection && !(value is Array)) value.GetType().GetMethod("Clear").Invoke(value, null);
 			}
 		}
 
@@ -66,7 +69,7 @@ namespace Tests
 			commands.output = got;
 			commands.Execute("get " + what);
 			commands.output = log;
-			return got.ToString().Trim();
+			return got.ToString().TrimEnd('\r', '\n');
 		}
 
 		public string Label(string path) => Get("\"" + path + "\" UILabel.text");
