@@ -10,7 +10,7 @@ namespace Tests
 		const string Question = "Panel-Game/Offset-Game/Question/MathLabel";
 
 		/// <summary>Types the answer to the question on screen with the numpad.</summary>
-		static void Answer(Game game, int offset = 0)
+		internal static void Answer(Game game, int offset = 0)
 		{
 			string text = game.Label(Question).Replace(" = ", string.Empty);
 			int answer = System.Convert.ToInt32(new DataTable().Compute(text.Replace(" / ", " / 1.0 / 1 * "), null)) + offset;

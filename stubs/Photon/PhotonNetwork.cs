@@ -103,7 +103,7 @@ public static class PhotonNetwork
 				Post(s, () => Handle(s, m));
 			}
 		}
-		catch (Exception e) when (e is SocketException || e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
+		catch (Exception)
 		{
 		}
 		Post(s, () =>

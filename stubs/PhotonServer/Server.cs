@@ -223,7 +223,7 @@ static class PhotonServer
 		List<Client> to = target == "MasterClient" ? room.players.Where(p => p.id == room.master).ToList() : room.players.Where(p => p != c).ToList();
 		if (target == "OthersBuffered") room.buffer.Add(line);
 		foreach (Client p in to) Send(p, line);
-		Log("rpc " + m["view"] + "." + m["method"] + " " + m["args"]?.ToJsonString() + " from actor " + c.id + " to " + target + " (" + string.Join(",", to.Select(p => p.id)) + ") in '" + room.name + "'");
+		Log("rpc " + m["view"] + "." + m["method"] + " [" + string.Join(", ", m["args"]?.AsArray().Select(a => (string)a) ?? new string[0]) + "] from actor " + c.id + " to " + target + " (" + string.Join(",", to.Select(p => p.id)) + ") in '" + room.name + "'");
 	}
 
 	static string RoomList()
