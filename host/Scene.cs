@@ -69,7 +69,7 @@ namespace Host
 			Transform ok = Make("Button-OK-Offset", root, Hidden).transform;
 			Label("Label", Make("Button-OKFinish", ok, 0f).transform, "OK");
 			Label("Label-myScore", Make("Panel-myScore", root, Hidden).transform, string.Empty);
-			Make("NewHighScore", root, Hidden);
+			Make("NewHighScore", root, Hidden).AddComponent<UISprite>();
 			Transform rc = Make("Offset-RatingCategory", root, 0f).transform;
 			Label("Label-Header", rc, "LEVEL UP!");
 			Label("Label-Under", rc, string.Empty);

@@ -26,7 +26,7 @@ namespace Tests
 		[Fact]
 		public void TutorialGameScoresLevelsUpAndTurnsHelpOff()
 		{
-			using (Game game = new Game())
+			using (Game game = new Game("int myScore0=100; int pMode1=7"))
 			{
 				Start(game, "Plus");
 				Assert.Contains("before time runs out", game.Label("Panel-RequesterOK/Label"));
@@ -48,12 +48,18 @@ namespace Tests
 				Assert.Contains("int myScore0=" + game.Label("Label-myScore") + "\n", game.Prefs);
 				Assert.Contains("int Rankings0=1", game.Prefs);
 				Assert.Contains("int checkBox=0", game.Prefs);
-				Assert.Contains("shown Offset-RatingCategory/Rating1", game.Show());
+				string shown = game.Show();
+				Assert.Contains("shown Offset-RatingCategory/Rating1", shown);
+				Assert.Contains("shown NewHighScore", shown);
+				Assert.Contains("panel Panel-ChallengeFriends", shown);
+				Assert.Contains("int pMode1=8", game.Prefs);
+				Assert.Contains("EtceteraAndroid email composer", game.log.ToString());
 				Assert.NotNull(GameObject.Find("HolyEffect"));
 				game.Run("wait 5");
 				Assert.Null(GameObject.Find("HolyEffect"));
 				game.Run("send MathGame okButtonPressed", "wait 1");
 				Assert.Contains("panel Panel-SelectCategory", game.Show());
+				Assert.Contains("showAd Network=GameOver", game.log.ToString());
 			}
 		}
 	

@@ -70,6 +70,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PromptsComeAtTheirPlayCounts()
+		{
+			using (Game game = new Game("int pMode1=5; int pMode2=6; int pMode3=1"))
+			{
+				game.Run("wait 0.1", "send MathGame doFeedback");
+				Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=", game.log.ToString());
+				UnityEngine.PlayerPrefs.SetInt("pMode3", 9);
+				game.Run("send MathGame doFeedback");
+				Assert.Contains("OpenURL: https://www.example.com/", game.log.ToString());
+				int lines = game.log.ToString().Length;
+				UnityEngine.PlayerPrefs.SetInt("pMode3", 10);
+				game.Run("send MathGame doFeedback");
+				Assert.Equal(lines, game.log.ToString().Length);
+			}
+		}
+
+		[Fact]
 		public void WinnerOrder()
 		{
 			MathGame math = new MathGame();
