@@ -46,7 +46,7 @@ namespace UnityEngine
 				string text = line.Substring(eq + 1);
 				if (type == "int") values[key] = int.Parse(text, CultureInfo.InvariantCulture);
 				else if (type == "float") values[key] = float.Parse(text, CultureInfo.InvariantCulture);
-				else values[key] = text.Replace("\\n", "\n").Replace("\\r", "\r").Replace("\\\\", "\\");
+				else values[key] = System.Text.RegularExpressions.Regex.Replace(text, @"\\(.)", m => m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value == "r" ? "\r" : m.Groups[1].Value);
 			}
 		}
 
