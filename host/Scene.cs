@@ -75,7 +75,7 @@ namespace Host
 			Label("Label-Under", rc, string.Empty);
 			for (int i = 1; i <= 5; i++) Make("Rating" + i, rc, Hidden).AddComponent<UISprite>();
 
-			Transform numPad = Make("Panel-NumPad", root, Hidden).transform;
+			Transform numPad = Make("Panel-NumPad", game, Hidden).transform;
 			for (int i = 0; i <= 9; i++) Make(i.ToString(), numPad, 0f);
 			Make("Button-Clear", numPad, 0f);
 

@@ -13,7 +13,7 @@ namespace Tests
 		internal static void Answer(Game game, int offset = 0)
 		{
 			string text = game.Label(Question).Replace(" = ", string.Empty);
-			int answer = System.Convert.ToInt32(new DataTable().Compute(text.Replace(" / ", " / 1.0 / 1 * "), null)) + offset;
+			int answer = System.Convert.ToInt32(new DataTable().Compute(text, null)) + offset;
 			foreach (char digit in answer.ToString()) game.Run("send MathGame pressNumPad @Panel-NumPad/" + digit);
 			game.Run("send MathGame checkAnswer");
 		}

@@ -74,17 +74,17 @@ static class PhotonServer
 			StreamReader reader = new StreamReader(stream, Encoding.UTF8);
 			for (string line; (line = reader.ReadLine()) != null;)
 			{
-				JsonObject m;
+				// A malformed message (bad JSON or a missing field) is logged and skipped; thrown out of
+				// this thread it would end the whole server.
 				try
 				{
-					m = JsonNode.Parse(line).AsObject();
+					JsonObject m = JsonNode.Parse(line).AsObject();
+					lock (gate) Handle(c, m);
 				}
 				catch (Exception)
 				{
 					Log("client " + c.number + ": bad message " + line);
-					continue;
 				}
-				lock (gate) Handle(c, m);
 			}
 		}
 		catch (IOException)
