@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -83,18 +82,6 @@ namespace UnityEngine
 				}
 			}
 			Input.keysDown.Clear();
-		}
-
-		/// <summary>Runs frames for the given simulated seconds; realTime paces them with the wall clock.</summary>
-		public static void Run(float seconds, bool realTime = false)
-		{
-			float end = time + seconds - frameTime / 2;
-			while (time < end && !quitting)
-			{
-				Frame();
-				if (Application.quitRequested) break;
-				if (realTime) Thread.Sleep((int)(frameTime * 1000));
-			}
 		}
 
 		/// <summary>Ends the play session as the engine does on quit: OnApplicationQuit, then prefs saved.</summary>

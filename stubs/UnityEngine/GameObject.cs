@@ -298,7 +298,5 @@ namespace UnityEngine
 			get => parent == null ? localPosition : parent.position + localPosition;
 			set => localPosition = parent == null ? value : value - parent.position;
 		}
-
-		public IEnumerable<Transform> Children => children;
 	}
 }
