@@ -71,12 +71,17 @@ namespace UnityEngine
 		bool active = true;
 
 		public GameObject(string name)
+			: this(name, true)
+		{
+		}
+
+		GameObject(string name, bool inScene)
 		{
 			this.name = name;
 			transform = new Transform();
 			transform.gameObject = this;
 			components.Add(transform);
-			Engine.objects.Add(this);
+			if (inScene) Engine.objects.Add(this);
 		}
 
 		public bool activeSelf => active;
@@ -182,14 +187,10 @@ namespace UnityEngine
 
 		internal GameObject Clone(Transform parent)
 		{
-			GameObject copy = (GameObject)MemberwiseClone();
-			typeof(GameObject).GetField("transform").SetValue(copy, new Transform());
-			typeof(GameObject).GetField("components", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(copy, new List<Component>());
-			copy.transform.gameObject = copy;
+			GameObject copy = new GameObject(name, false) { active = active };
 			copy.transform.localPosition = transform.localPosition;
 			copy.transform.localScale = transform.localScale;
 			copy.transform.parent = parent;
-			copy.components.Add(copy.transform);
 			foreach (Component c in components.Where(c => !(c is Transform)))
 			{
 				Component cc = c.CloneFor(copy);
