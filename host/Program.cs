@@ -174,7 +174,7 @@ namespace Host
 			while ((line = Console.ReadLine()) != null)
 			{
 				string[] buttons = EtceteraAndroid.pendingAlertButtons;
-				if (buttons != null && buttons.Contains(line.Trim()))
+				if (buttons != null && buttons.Contains(line.Trim(), StringComparer.OrdinalIgnoreCase))
 				{
 					EtceteraAndroid.answerAlert(line.Trim());
 					continue;

@@ -332,12 +332,13 @@ public class MathGame : MonoBehaviour
 					}
 				}
 				makeMath(i);
-				// makeMath rotates the previous operands into prevStykke, so this loop regenerates
-				// until neither operand repeats its neighbour. Question 0 seeds prevStykke with
+				// This loop regenerates until neither operand repeats the previous question's (a retry
+				// puts that question back in stykkeNum for makeMath to copy). Question 0 seeds prevStykke with
 				// -1, which never matches, so the first question is taken at once.
 				while (prevStykke[0] == stykkeNum[0] || prevStykke[1] == stykkeNum[1])
 				{
 					Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("makeMath, prev0=", prevStykke[0]), " st0="), stykkeNum[0]), " prev1="), prevStykke[1]), " st1="), stykkeNum[1]));
+					stykkeNum = prevStykke;
 					makeMath(i);
 				}
 				correctAnswers[i] = correctAnswer;
@@ -615,6 +616,7 @@ public class MathGame : MonoBehaviour
 	{
 		myOnlineGameStatus = "disconnected";
 		roundActive = false;
+		pressNextButtonTimerActive = false;
 		stopClock();
 		showHideFlashMessage(string.Empty, false);
 		loadPlayerNames();
@@ -669,6 +671,7 @@ public class MathGame : MonoBehaviour
 	public virtual void exitFromLocalPlay()
 	{
 		roundActive = false;
+		tutor = false;
 		stopClock();
 		showHideFlashMessage(string.Empty, false);
 		setLabelText(GameMathLabel, string.Empty);

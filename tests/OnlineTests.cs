@@ -169,8 +169,10 @@ namespace Tests
 				using (Game game = Start(new Game(Net.Ranked)))
 				{
 					net.Until(() => Status == "gamestarted", game);
+					game.Run(Keys(game.Get("MathGame MathGame.correctAnswer")));
 					net.Type("quit");
 					net.Until(() => Status == "disconnected", game);
+					Assert.Equal("False", game.Get("MathGame MathGame.pressNextButtonTimerActive")); // the next game starts at question 1
 					Assert.Equal("Your opponent disconnected\nYou win the Game!", game.Label("Panel-RequesterOK/Label"));
 					Assert.Contains("int ow=1", game.Prefs);
 				}

@@ -101,11 +101,12 @@ namespace Tests
 				game.Run("wait 1");
 				Assert.Contains("panel Panel-Game", game.Show());
 				Assert.True(Stopwatch.startClock);
-				game.Run("send MathGame askQuitGame");
+				game.Run("set MathGame MathGame.tutor true", "send MathGame askQuitGame");
 				EtceteraAndroid.answerAlert("OK");
 				game.Run("wait 1");
 				Assert.Contains("panel Panel-MainMenu", game.Show());
 				Assert.False(Stopwatch.startClock);
+				Assert.Equal("False", game.Get("MathGame MathGame.tutor")); // the next game has no help left over
 			}
 		}
 	}

@@ -1,4 +1,5 @@
 using System.Data;
+using System.Linq;
 using Xunit;
 
 namespace Tests
@@ -34,6 +35,17 @@ namespace Tests
 							if (category.Key == "divide" && answer == 0 && i % 8 != 0) zeros++;
 						}
 						Assert.InRange(zeros, 0, level < 4 ? 1 : 0);
+					}
+				}
+				game.Run("set MathGame.playMode 1", "send MathGame setCategory multiply");
+				for (int i = 0; i < 30; i++) // neighbouring questions share no operand
+				{
+					game.Run("send MathGame startGame");
+					string[][] questions = game.Get("MathGame MathGame.stykkeTexter").Split(',').Select(t => t.Split(' ')).ToArray();
+					for (int q = 1; q < questions.Length; q++)
+					{
+						Assert.NotEqual(questions[q - 1][0], questions[q][0]);
+						Assert.NotEqual(questions[q - 1][2], questions[q][2]);
 					}
 				}
 			}

@@ -146,7 +146,15 @@ namespace UnityEngine
 		internal static object Call(Component c, string name)
 		{
 			MethodInfo m = Find(c.GetType(), name, 0);
-			return m == null ? null : Invoke(m, c, new object[0]);
+			try
+			{
+				return m == null ? null : Invoke(m, c, new object[0]);
+			}
+			catch (Exception e)
+			{
+				Debug.LogError(e);
+				return null;
+			}
 		}
 
 		internal static object Invoke(MethodInfo m, object target, object[] args)
@@ -190,7 +198,17 @@ namespace UnityEngine
 			{
 				if (owner.gameObject.destroyed) break;
 				IEnumerator top = stack.Peek();
-				if (!top.MoveNext())
+				bool moved;
+				try
+				{
+					moved = top.MoveNext();
+				}
+				catch (Exception e)
+				{
+					Debug.LogError(e);
+					break;
+				}
+				if (!moved)
 				{
 					stack.Pop();
 					continue;
