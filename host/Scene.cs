@@ -138,11 +138,11 @@ namespace Host
 			FacebookTS facebook = new GameObject("FacebookTS").AddComponent<FacebookTS>();
 			facebook.twitterConsumerKey = "example-twitter-key";
 			facebook.twitterConsumerSecret = "example-twitter-secret";
-			facebook.composerPic = new Texture2D();
+			facebook.composerPic = new Texture2D(64, 64);
 			facebook.postTwitterImage = true;
 			new GameObject("GameCenter").AddComponent<GameCenter>();
 			new GameObject("GameFunctions").AddComponent<GameFunctions>();
-			new GameObject("Icon").AddComponent<test>().fbTex = new Texture2D();
+			new GameObject("Icon").AddComponent<test>().fbTex = new Texture2D(64, 64);
 		}
 
 		static GameObject Make(string name, Transform parent, float y)

@@ -175,7 +175,7 @@ public class AdController : MonoBehaviour
 				}
 				yield return new WaitForSeconds(0.2f);
 			}
-			if ( !string.IsNullOrEmpty(www.error) ) {
+			if ( !string.IsNullOrEmpty(www.error) || !www.isDone ) {
 				myDebug("AdController www error: " + www.error);
 			}
 			else {
@@ -602,11 +602,12 @@ public class AdController : MonoBehaviour
 			}
 			yield return new WaitForSeconds(0.2f);
 		}
-		if ( !string.IsNullOrEmpty(www.error) ) {
+		if ( !string.IsNullOrEmpty(www.error) || !www.isDone ) {
 			myDebug("AdController Texture www error: " + www.error);
 			yield break;
 		}
-		// The texture must already exist; this fills it and does not create one.
+		// LoadImageIntoTexture fills an existing texture and does not create one.
+		adMyPromoTexture = new Texture2D(4, 4);
 		www.LoadImageIntoTexture(adMyPromoTexture);
 	}
 

@@ -32,7 +32,7 @@ public class PhotonGameControl : UnityEngine.MonoBehaviour {
 	public virtual void  Update () {
 		if(connectToOtherPlayer) {
 			// Raises the timeout flag once, 30 real-time seconds after this client created the
-			// room; clearing connectToOtherPlayer stops it firing again.
+			// room, unless an opponent has joined; clearing connectToOtherPlayer stops it firing again.
 			if(waitPlayerTimer+30 < Time.realtimeSinceStartup) {
 				PhotonGameControl.waitOpponentTimeout = true;				
 				connectToOtherPlayer=false;
@@ -95,6 +95,7 @@ public class PhotonGameControl : UnityEngine.MonoBehaviour {
 
 	public virtual void  OnPhotonPlayerConnected (PhotonPlayer player) {
 		Log("Player " + player + " connected...", true);
+		connectToOtherPlayer=false;
 		PhotonGameControl.gamePlayers = PhotonNetwork.playerList;
 	}
 

@@ -158,6 +158,7 @@ public class PhotonTS : MonoBehaviour {
 	
 	public void OnPhotonPlayerConnected(PhotonPlayer player){
 		Log("Player " + player + " connected...",true);
+		connectToOtherPlayer = false;
 		gamePlayers = PhotonNetwork.playerList;
 		players = gamePlayers.Length;
 		numberOfPlayersChanged = true;

@@ -247,6 +247,7 @@ public class RPC_TurnBased_Controller : MonoBehaviour {
 				// give the turn to the next player
 				// we send it back to myself, so that we can use the "ordinary" turn giving system
 				curPlayerTurn = nextPlayer(curPlayerTurn, string.Empty);
+				myTurn = curPlayerTurn == PhotonTS.myID;// the next player may be this master
 				// only the client whose turn it is will eventualy do something.
 			}
 		}
@@ -423,6 +424,7 @@ public class RPC_TurnBased_Controller : MonoBehaviour {
 			PhotonPlayer player = info.sender;
 			int thisPlayerDataPos = getPlayerDataPosInArray(player.ID);
 			if(thisPlayerDataPos < 0 || thisPlayerDataPos >= lastClientConfirmID.Length) return;// sender is not one of the game players
+			if(receivedCommandToMaster) return;// a command is still pending; this one is not confirmed, so the sender retries it
 			// since the message get to the master twice in the case of a message request to rejoin the player variables, we need to discard the second receipt
 			if(confirmID != lastClientConfirmID[thisPlayerDataPos]){// new confirmID waiting for confirm or new message entirely
 				toMasterSenderID = player.ID;

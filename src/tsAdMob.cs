@@ -14,7 +14,7 @@ public class tsAdMob : MonoBehaviour
 		// Kept across scene loads so the banner and event handlers outlive the scene.
 		DontDestroyOnLoad(gameObject);
 		
-		if ( publiserId_ios == string.Empty) Debug.LogError("tsAdMob: Ingen publiserId_ios satt!");
+		if ( publiserId_android == string.Empty) Debug.LogError("tsAdMob: Ingen publiserId_android satt!");
 		AdMobAndroid.init(publiserId_android);
 	}
 	

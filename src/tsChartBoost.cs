@@ -4,7 +4,7 @@ using Boo.Lang.Runtime;
 
 /// <summary>
 /// Wraps the Android interstitial calls; the ad is cached once in Start and again after each one
-/// finishes, so at most one is ready at a time.
+/// finishes or fails to load, so at most one is ready at a time.
 /// </summary>
 [Serializable]
 public class tsChartBoost : MonoBehaviour
@@ -58,6 +58,7 @@ public class tsChartBoost : MonoBehaviour
 	public virtual void didFailToLoadInterstitialEvent(string param)
 	{
 		Debug.Log("didFailToLoadInterstitialEvent");
+		ChartBoostAndroid.cacheInterstitial(location);
 	}
 	
 	public virtual void didFinishInterstitialEvent(string param)

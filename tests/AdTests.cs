@@ -116,9 +116,9 @@ namespace Tests
 		{
 			using (Game game = Start(null))
 			{
-				game.Run("send GUI-Controller setMainMenu", "wait 0.2");
+				game.Run("set ChartBoostAndroid.cacheFails true", "send GUI-Controller setMainMenu", "wait 0.2");
 				Assert.Equal(1, Count(game, "ChartBoostAndroid shows a full-screen interstitial"));
-				Assert.Equal(2, Count(game, "ChartBoostAndroid caching an interstitial"));
+				Assert.Equal(3, Count(game, "ChartBoostAndroid caching an interstitial")); // the one after the show fails and is cached again
 				game.Run("wait 120", "send GUI-Controller exitGame", "wait 0.2");
 				Assert.Equal(1, Count(game, "ChartBoostAndroid shows"));
 				game.Run("send GUI-Controller exitMultiplayResults", "wait 0.2");

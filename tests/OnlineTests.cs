@@ -102,6 +102,7 @@ namespace Tests
 				net.Until(() => PhotonNetwork.room != null, game);
 				net.Type("wait 0.2", "send GUI-Controller playMode_Online", "wait 2");
 				net.Until(() => Status == "gamestarted", game);
+				Assert.Equal("False", game.Get("PhotonGameControl PhotonGameControl.connectToOtherPlayer")); // no opponent timeout later
 				Assert.Equal("1", game.Get("MathGame MathGame.difficultyLevel"));
 				string[] texts = game.Get("MathGame MathGame.stykkeTexter").Split(','), answers = game.Get("MathGame MathGame.correctAnswers").Split(',');
 				Assert.Equal("++--**//", string.Concat(texts.Select(t => t.Split(' ')[1])));
@@ -221,6 +222,7 @@ namespace Tests
 					net.Type("wait 2");
 					net.Until(() => TB.gameCommandIn == "TURNORDER", game);
 					Assert.Equal((1, false, 2, false), (TB.curPlayerTurn, TB.myTurn, PhotonTS.myID, PhotonNetwork.room.open));
+					Assert.Equal("False", net.Get("PhotonTS PhotonTS.connectToOtherPlayer")); // no opponent timeout later
 					net.Type(Out("TURNOVER").Append("wait 1.5").ToArray());
 					net.Until(() => TB.myTurn && TB.curPlayerTurn == 2, game);
 					game.Run(Out("TURNOVER"));
@@ -241,6 +243,32 @@ namespace Tests
 					game.Run("wait 0.1");
 					Assert.False(PhotonTS.gameStarted || PhotonNetwork.connected || TB.gameCommandIn != string.Empty);
 				}
+			}
+		}
+
+		[Fact]
+		public void TurnBasedMasterTakesOneCommandAtATimeAndANewMasterGetsItsTurn()
+		{
+			PhotonPlayer[] three = { new PhotonPlayer(1, "A", true), new PhotonPlayer(2, "B", false), new PhotonPlayer(3, "C", false) };
+			using (Game game = new Game(scene: "turnbased"))
+			{
+				PhotonTS.maxPlayersPerRoom = 3;
+				game.Run("wait 0.1");
+				(PhotonTS.gamePlayers, PhotonTS.players, PhotonTS.myID, PhotonTS.isMaster, PhotonTS.gameStarted) = (three, 3, 1, true, true);
+				game.Run("wait 0.1"); // the turn order goes out and the master waits for the receipts
+				TB master = GameObject.Find("PhotonTS").GetComponent<TB>();
+				master.GameMessageToMaster("MOVE", "b", 22, new PhotonMessageInfo(three[1]));
+				master.GameMessageToMaster("MOVE", "c", 33, new PhotonMessageInfo(three[2]));
+				game.Run("wait 7");
+				Assert.Equal("MOVE b", TB.gameCommandIn + " " + TB.gameMessageIn);
+				master.GameMessageToMaster("MOVE", "c", 33, new PhotonMessageInfo(three[2])); // C's retry
+				game.Run("wait 0.2");
+				Assert.Equal("MOVE c", TB.gameCommandIn + " " + TB.gameMessageIn);
+				// A leaves on its turn; B becomes master and, after 5 s with no play, the turn comes to it.
+				(PhotonTS.gamePlayers, PhotonTS.players, PhotonTS.myID, PhotonTS.isMaster, TB.curPlayerTurn, TB.myTurn) = (three.Skip(1).ToArray(), 2, 2, false, 1, false);
+				GameObject.Find("PhotonTS").SendMessage("OnMasterClientSwitched", three[1]);
+				game.Run("wait 5.2");
+				Assert.Equal((2, true), (TB.curPlayerTurn, TB.myTurn));
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the Prime31 ChartBoost and AdMob plugins for Android: each call logs what the device
 // would show, and the ad service, which accepts, answers with the plugin's events on a later frame
-// (an interstitial gets cached, a banner is received). Only the members the game's scripts use.
+// (an interstitial gets cached unless a setting fails it, a banner is received). Only the members
+// the game's scripts use.
 using System;
 using UnityEngine;
 
@@ -10,6 +11,8 @@ public static class ChartBoostAndroid
 {
 	/// <summary>Whether an interstitial is cached; set when the cache event fires, cleared when shown.</summary>
 	public static bool cached;
+	/// <summary>Setting: when true the next cache fails to load (used once).</summary>
+	public static bool cacheFails;
 
 	public static void init(string appId, string appSignature, bool shouldRequestInterstitialsInTestMode)
 	{
@@ -19,7 +22,9 @@ public static class ChartBoostAndroid
 	public static void cacheInterstitial(string location)
 	{
 		Debug.Log("ChartBoostAndroid caching an interstitial: location=" + location);
-		Engine.Post(() => ChartBoostAndroidManager.didCache(location));
+		bool fails = cacheFails;
+		cacheFails = false;
+		Engine.Post(() => { if (fails) ChartBoostAndroidManager.failed(location); else ChartBoostAndroidManager.didCache(location); });
 	}
 
 	public static bool hasCachedInterstitial(string location)

@@ -39,7 +39,8 @@ namespace UnityEngine
 
 		public string error => done ? failure : null;
 
-		public string text => done && bytes != null ? System.Text.Encoding.UTF8.GetString(bytes) : string.Empty;
+		/// <summary>As in Unity, reading the text before the download is done throws.</summary>
+		public string text => !done ? throw new InvalidOperationException("WWW is not ready downloading yet") : bytes != null ? System.Text.Encoding.UTF8.GetString(bytes) : string.Empty;
 
 		/// <summary>Fills the texture with the downloaded image; the stand-in keeps the bytes only.</summary>
 		public void LoadImageIntoTexture(Texture2D tex)
@@ -50,9 +51,15 @@ namespace UnityEngine
 
 	public class Texture2D : Object
 	{
-		public int width = 64;
-		public int height = 64;
+		public int width;
+		public int height;
 		internal byte[] encoded;
+
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
 
 		/// <summary>A PNG of the blank (transparent) texture: signature, IHDR, one IDAT, IEND.</summary>
 		public byte[] EncodeToPNG()
