@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
 using Object = UnityEngine.Object;
@@ -131,9 +130,9 @@ public class MathGame : MonoBehaviour
 		myRankings = new int[antCategories];
 		for (i = 0; i < antCategories; i++)
 		{
-			if (PlayerPrefs.HasKey(RuntimeServices.op_Addition("Rankings", i)))
+			if (PlayerPrefs.HasKey("Rankings" + i))
 			{
-				myRankings[i] = PlayerPrefs.GetInt(RuntimeServices.op_Addition("Rankings", i));
+				myRankings[i] = PlayerPrefs.GetInt("Rankings" + i);
 			}
 			else
 			{
@@ -157,14 +156,14 @@ public class MathGame : MonoBehaviour
 		myTotalScore = 0;
 		for (i = 0; i < antCategories; i++)
 		{
-			if (PlayerPrefs.HasKey(RuntimeServices.op_Addition("myScore", i)))
+			if (PlayerPrefs.HasKey("myScore" + i))
 			{
-				myScore[i] = PlayerPrefs.GetInt(RuntimeServices.op_Addition("myScore", i));
+				myScore[i] = PlayerPrefs.GetInt("myScore" + i);
 			}
 			else
 			{
 				myScore[i] = 0;
-				PlayerPrefs.SetInt(RuntimeServices.op_Addition("myScore", i), 0);
+				PlayerPrefs.SetInt("myScore" + i, 0);
 			}
 			myTotalScore += myScore[i];
 		}
@@ -195,7 +194,7 @@ public class MathGame : MonoBehaviour
 			}
 			// In online play the result screen moves on by itself 5 seconds after the Next button
 			// appears, so a slow player cannot stall the opponent.
-			if (pressNextButtonTimerActive && myOnlineGameStatus == "gamestarted" && !(pressNextButtonTimer + 5 >= Time.realtimeSinceStartup))
+			if (pressNextButtonTimerActive && myOnlineGameStatus == "gamestarted" && pressNextButtonTimer + 5 < Time.realtimeSinceStartup)
 			{
 				StartCoroutine_Auto(nextButtonPressed());
 			}
@@ -210,23 +209,23 @@ public class MathGame : MonoBehaviour
 		}
 		if (inputScreenActive)
 		{
-			bool flag = true;
+			bool noFieldFocused = true;
 			for (int i = 1; i < players + 1; i++)
 			{
-				if (readInputFieldFocus(RuntimeServices.op_Addition("Input-Player", i)))
+				if (readInputFieldFocus("Input-Player" + i))
 				{
-					showHideItem(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Input-Player", i), "/Offset/SlicedSprite (Glow - Outer)"), true);
-					flag = false;
+					showHideItem("Input-Player" + i + "/Offset/SlicedSprite (Glow - Outer)", true);
+					noFieldFocused = false;
 				}
 			}
-			if (flag)
+			if (noFieldFocused)
 			{
 				hideInputFieldGlow();
 			}
 		}
 		// The results are shown only once both sides have finished. Setting myOnlineGameStatus to
 		// "showresults" below stops this block from running again on the next frame.
-		if (playMode != 3 || !(myOnlineGameStatus == "gameover") || !(opponentStatus == "gameover"))
+		if (playMode != 3 || myOnlineGameStatus != "gameover" || opponentStatus != "gameover")
 		{
 			return;
 		}
@@ -235,18 +234,18 @@ public class MathGame : MonoBehaviour
 		myOnlineGameStatus = "showresults";
 		showHideFlashMessage(string.Empty, false);
 		showResultsScreen();
-		bool flag2 = false;
+		bool won = false;
 		// Online, more correct answers wins; on equal correct answers, the strictly lower total
 		// time wins. An exact tie counts as no win.
-		if (playerCorrectAnswer[1] == playerCorrectAnswer[2] && !(playerTotalTime[1] >= playerTotalTime[2]))
+		if (playerCorrectAnswer[1] == playerCorrectAnswer[2] && playerTotalTime[1] < playerTotalTime[2])
 		{
-			flag2 = true;
+			won = true;
 		}
 		if (playerCorrectAnswer[1] > playerCorrectAnswer[2])
 		{
-			flag2 = true;
+			won = true;
 		}
-		if (flag2)
+		if (won)
 		{
 			addOnlineWin();
 		}
@@ -269,12 +268,10 @@ public class MathGame : MonoBehaviour
 	{
 		for (int i = 1; i < maxPlayers + 1; i++)
 		{
-			if (PlayerPrefs.HasKey(RuntimeServices.op_Addition("Player", i)))
+			if (PlayerPrefs.HasKey("Player" + i))
 			{
-				string[] array = playerNames;
-				int num2 = i;
-				string text = (array[num2] = PlayerPrefs.GetString(RuntimeServices.op_Addition("Player", i)));
-				setLabelText(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Panel-PlayerNames/Input-Player", i), "/Offset/Label"), text);
+				playerNames[i] = PlayerPrefs.GetString("Player" + i);
+				setLabelText("Panel-PlayerNames/Input-Player" + i + "/Offset/Label", playerNames[i]);
 			}
 		}
 	}
@@ -337,7 +334,7 @@ public class MathGame : MonoBehaviour
 				// -1, which never matches, so the first question is taken at once.
 				while (prevStykke[0] == stykkeNum[0] || prevStykke[1] == stykkeNum[1])
 				{
-					Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("makeMath, prev0=", prevStykke[0]), " st0="), stykkeNum[0]), " prev1="), prevStykke[1]), " st1="), stykkeNum[1]));
+					Debug.Log("makeMath, prev0=" + prevStykke[0] + " st0=" + stykkeNum[0] + " prev1=" + prevStykke[1] + " st1=" + stykkeNum[1]);
 					stykkeNum = prevStykke;
 					makeMath(i);
 				}
@@ -444,12 +441,12 @@ public class MathGame : MonoBehaviour
 
 	public virtual float getMyAvgRanking()
 	{
-		float num = 0f;
+		float sum = 0f;
 		for (int i = 0; i < antCategories; i++)
 		{
-			num += (float)myRankings[i];
+			sum += myRankings[i];
 		}
-		return num / (float)antCategories;
+		return sum / antCategories;
 	}
 
 	public virtual void setCategory(string cat)
@@ -497,17 +494,17 @@ public class MathGame : MonoBehaviour
 
 	public virtual void canPlayOnline()
 	{
-		int num = 0;
+		int rankedCategories = 0;
 		for (int i = 0; i < antCategories; i++)
 		{
 			if (myRankings[i] > 0)
 			{
-				num++;
+				rankedCategories++;
 			}
 		}
 		// Online play needs every category ranked at least 1, so that myAvgRanking averages real
 		// practice.
-		if (num < antCategories)
+		if (rankedCategories < antCategories)
 		{
 			GUI_Controller.requesterFunc = string.Empty;
 			GUI_Controller.requesterObject = string.Empty;
@@ -523,15 +520,15 @@ public class MathGame : MonoBehaviour
 		string text = string.Empty;
 		if (text == string.Empty)
 		{
-			string text2 = playerNames[1];
-			if (text2 != string.Empty)
+			string onlineName = playerNames[1];
+			if (onlineName != string.Empty)
 			{
 				// A stored non-empty name is sent as a random "Guest" name, and the local label
 				// becomes "You". An empty name is sent as it is.
-				text2 = RuntimeServices.op_Addition("Guest", Random.Range(0, 10000));
+				onlineName = "Guest" + Random.Range(0, 10000);
 				playerNames[1] = "You";
 			}
-			PhotonGameControlObj.SendMessage("connectToOnlineGame", text2);
+			PhotonGameControlObj.SendMessage("connectToOnlineGame", onlineName);
 		}
 		showHideFlashMessage("FINDING PLAYER...", true);
 		myOnlineGameStatus = "findingplayer";
@@ -552,23 +549,23 @@ public class MathGame : MonoBehaviour
 
 	public virtual void startGameFromMaster(string mathString)
 	{
-		Debug.Log(RuntimeServices.op_Addition("Received MathString=", mathString));
+		Debug.Log("Received MathString=" + mathString);
 		int i = 0;
-		int num = 0;
-		int num2 = 0;
+		int pos = 0;
+		int comma = 0;
 		for (i = 0; i < questionsPerGame; i++)
 		{
-			num2 = mathString.IndexOf(",", num);
+			comma = mathString.IndexOf(",", pos);
 			// The wire format is "a0,a1,...,a7,|text0,...,text7": each of the questionsPerGame
 			// answers is followed by a comma, and the texts come after the pipe. For example
 			// "5,12,|3 + 2 = ,7 + 5 = " carries two questions.
-			correctAnswers[i] = UnityBuiltins.parseInt(mathString.Substring(num, num2 - num));
-			num = num2 + 1;
+			correctAnswers[i] = UnityBuiltins.parseInt(mathString.Substring(pos, comma - pos));
+			pos = comma + 1;
 		}
 		// The pipe is searched from the start, so a question text must never contain "|" or ",",
 		// or the Split below yields the wrong number of texts.
-		num = mathString.IndexOf("|");
-		stykkeTexter = mathString.Substring(num + 1).Split(","[0]);
+		pos = mathString.IndexOf("|");
+		stykkeTexter = mathString.Substring(pos + 1).Split(","[0]);
 		startGame();
 	}
 
@@ -580,36 +577,34 @@ public class MathGame : MonoBehaviour
 		{
 			// Built in the exact layout that startGameFromMaster parses. Changing a separator here
 			// means changing both methods together.
-			text = RuntimeServices.op_Addition(text, RuntimeServices.op_Addition(string.Empty, correctAnswers[i]));
-			text = RuntimeServices.op_Addition(text, ",");
+			text = text + correctAnswers[i];
+			text = text + ",";
 		}
-		text = RuntimeServices.op_Addition(text, "|");
+		text = text + "|";
 		for (i = 0; i < questionsPerGame; i++)
 		{
-			text = RuntimeServices.op_Addition(text, stykkeTexter[i]);
+			text = text + stykkeTexter[i];
 			if (i < questionsPerGame - 1)
 			{
-				text = RuntimeServices.op_Addition(text, ",");
+				text = text + ",";
 			}
 		}
 		PhotonGameControl.commandOut = "startgame";
 		PhotonGameControl.messageOut = text;
 		PhotonGameControlObj.SendMessage("sendStoredMessage");
-		Room room = PhotonNetwork.room;
 		// Closing the room after the questions are sent keeps a third player from joining a game
 		// that has already started.
-		room.open = false;
+		PhotonNetwork.room.open = false;
 	}
 
 	public virtual void setOpponentResults(string msg)
 	{
 		opponentStatus = "gameover";
-		int num = 0;
-		num = msg.IndexOf("|");
+		int pipe = msg.IndexOf("|");
 		// The opponent's message is "correct|time", as sent at the end of nextButtonPressed.
 		// Everything before the pipe is read as an int and everything after it as a float.
-		opponentCorrectAnswers = UnityBuiltins.parseInt(msg.Substring(0, num));
-		opponentTotalTime = UnityBuiltins.parseFloat(msg.Substring(num + 1));
+		opponentCorrectAnswers = UnityBuiltins.parseInt(msg.Substring(0, pipe));
+		opponentTotalTime = UnityBuiltins.parseFloat(msg.Substring(pipe + 1));
 	}
 
 	public virtual void exitFromOnlinePlay()
@@ -636,7 +631,7 @@ public class MathGame : MonoBehaviour
 			}
 			GUI_Controller.requesterFunc = "setMainMenu";
 			GUI_Controller.requesterObject = "GUI-Controller";
-			GUIController.SendMessage("showRequesterOK", RuntimeServices.op_Addition(RuntimeServices.op_Addition("Your opponent disconnected", "\n"), "You win the Game!"));
+			GUIController.SendMessage("showRequesterOK", "Your opponent disconnected" + "\n" + "You win the Game!");
 			addOnlineWin();
 			exitFromOnlinePlay();
 		}
@@ -698,7 +693,7 @@ public class MathGame : MonoBehaviour
 			yield return new WaitForSeconds(0.5f);
 		}
 		tutorStep++;
-		Debug.Log(RuntimeServices.op_Addition("tutorStep=", tutorStep));
+		Debug.Log("tutorStep=" + tutorStep);
 		if (tutorStep < 4)
 		{
 			startGame();
@@ -713,7 +708,7 @@ public class MathGame : MonoBehaviour
 	{
 		GUI_Controller.requesterFunc = "startGame";
 		GUI_Controller.requesterObject = "MathGame";
-		GUIController.SendMessage("showRequesterOK", RuntimeServices.op_Addition(playerNames[curPlayer], ", its your turn!\nAre you ready?"));
+		GUIController.SendMessage("showRequesterOK", playerNames[curPlayer] + ", its your turn!\nAre you ready?");
 	}
 
 	public virtual void nextPlayer()
@@ -734,9 +729,9 @@ public class MathGame : MonoBehaviour
 
 	public virtual void showResultsScreen()
 	{
-		GameObject gameObject = GameObject.Find("Panel-Clock");
-		gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, 126f, gameObject.transform.localPosition.z);
-		gameObject.transform.localScale = Vector3.one;
+		GameObject myObj = GameObject.Find("Panel-Clock");
+		myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, 126f, myObj.transform.localPosition.z);
+		myObj.transform.localScale = Vector3.one;
 		for (int i = 1; i < players + 1; i++)
 		{
 			winners[i] = i;
@@ -749,16 +744,16 @@ public class MathGame : MonoBehaviour
 				// is unused because players are numbered from 1.
 				if (is2BetterWinner(playerCorrectAnswer[winners[j]], playerTotalTime[winners[j]], playerCorrectAnswer[winners[k]], playerTotalTime[winners[k]]))
 				{
-					int num = winners[j];
+					int swap = winners[j];
 					winners[j] = winners[k];
-					winners[k] = num;
+					winners[k] = swap;
 				}
 			}
 		}
 		for (int l = 1; l < players + 1; l++)
 		{
-			setLabelText(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Panel-MultiplayResults/Winner", l), "/Label-Name"), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(string.Empty, l), ". "), playerNames[winners[l]]));
-			setLabelText(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Panel-MultiplayResults/Winner", l), "/Label-Results"), RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("(", playerCorrectAnswer[winners[l]]), "/"), questionsPerGame), ") in "), playerTotalTime[winners[l]]), " sec."));
+			setLabelText("Panel-MultiplayResults/Winner" + l + "/Label-Name", string.Empty + l + ". " + playerNames[winners[l]]);
+			setLabelText("Panel-MultiplayResults/Winner" + l + "/Label-Results", "(" + playerCorrectAnswer[winners[l]] + "/" + questionsPerGame + ") in " + playerTotalTime[winners[l]] + " sec.");
 		}
 		GUIController.SendMessage("setResultScreen", players);
 	}
@@ -772,7 +767,7 @@ public class MathGame : MonoBehaviour
 		bool result = false;
 		if (ans1 == ans2)
 		{
-			if (!(time2 >= time1))
+			if (time2 < time1)
 			{
 				result = true;
 			}
@@ -870,9 +865,9 @@ public class MathGame : MonoBehaviour
 			// negative. Levels 2 and 3 draw ranges that already keep it at zero or above.
 			if ((difficultyLevel < 2 || difficultyLevel >= 4) && stykkeNum[1] > stykkeNum[0])
 			{
-				int num = stykkeNum[0];
+				int swap = stykkeNum[0];
 				stykkeNum[0] = stykkeNum[1];
-				stykkeNum[1] = num;
+				stykkeNum[1] = swap;
 			}
 		}
 		else if (mathCategory == "multiply")
@@ -965,8 +960,8 @@ public class MathGame : MonoBehaviour
 			// Division is built backwards from the quotient, so the answer is always a whole
 			// number. For example 3 and 4 show "12 / 4" with answer 3.
 			correctAnswer = stykkeNum[0];
-			int num2 = stykkeNum[0] * stykkeNum[1];
-			stykkeText = RuntimeServices.op_Addition(RuntimeServices.op_Addition(num2, " / "), stykkeNum[1]);
+			int dividend = stykkeNum[0] * stykkeNum[1];
+			stykkeText = dividend + " / " + stykkeNum[1];
 		}
 		else
 		{
@@ -975,10 +970,10 @@ public class MathGame : MonoBehaviour
 				if (mathCategory == "plus")
 				{
 					correctAnswer += stykkeNum[i];
-					stykkeText = RuntimeServices.op_Addition(stykkeText, RuntimeServices.op_Addition(string.Empty, stykkeNum[i]));
-					if (i < ((Array)stykkeNum).Length - 1)
+					stykkeText = stykkeText + stykkeNum[i];
+					if (i < stykkeNum.Length - 1)
 					{
-						stykkeText = RuntimeServices.op_Addition(stykkeText, " + ");
+						stykkeText = stykkeText + " + ";
 					}
 				}
 				else if (mathCategory == "minus")
@@ -991,10 +986,10 @@ public class MathGame : MonoBehaviour
 					{
 						correctAnswer -= stykkeNum[i];
 					}
-					stykkeText = RuntimeServices.op_Addition(stykkeText, RuntimeServices.op_Addition(string.Empty, stykkeNum[i]));
-					if (i < ((Array)stykkeNum).Length - 1)
+					stykkeText = stykkeText + stykkeNum[i];
+					if (i < stykkeNum.Length - 1)
 					{
-						stykkeText = RuntimeServices.op_Addition(stykkeText, " - ");
+						stykkeText = stykkeText + " - ";
 					}
 				}
 				else if (mathCategory == "multiply")
@@ -1007,27 +1002,27 @@ public class MathGame : MonoBehaviour
 					{
 						correctAnswer *= stykkeNum[i];
 					}
-					stykkeText = RuntimeServices.op_Addition(stykkeText, RuntimeServices.op_Addition(string.Empty, stykkeNum[i]));
-					if (i < ((Array)stykkeNum).Length - 1)
+					stykkeText = stykkeText + stykkeNum[i];
+					if (i < stykkeNum.Length - 1)
 					{
-						stykkeText = RuntimeServices.op_Addition(stykkeText, " * ");
+						stykkeText = stykkeText + " * ";
 					}
 				}
 			}
 		}
-		stykkeText = RuntimeServices.op_Addition(stykkeText, " = ");
+		stykkeText = stykkeText + " = ";
 		setLabelText(GameMathLabel, stykkeText);
 		answer = string.Empty;
 	}
 
 	public virtual void addGamePlays(int pMode)
 	{
-		int num = 1;
-		if (PlayerPrefs.HasKey(RuntimeServices.op_Addition("pMode", pMode)))
+		int plays = 1;
+		if (PlayerPrefs.HasKey("pMode" + pMode))
 		{
-			num = PlayerPrefs.GetInt(RuntimeServices.op_Addition("pMode", pMode)) + 1;
+			plays = PlayerPrefs.GetInt("pMode" + pMode) + 1;
 		}
-		PlayerPrefs.SetInt(RuntimeServices.op_Addition("pMode", pMode), num);
+		PlayerPrefs.SetInt("pMode" + pMode, plays);
 		PlayerPrefs.Save();
 		if (playMode == 1)
 		{
@@ -1037,17 +1032,17 @@ public class MathGame : MonoBehaviour
 
 	public virtual void doFeedback()
 	{
-		int num = 0;
+		int gamesPlayed = 0;
 		// Sums the pMode counters for modes 1–3; the loop starts at 1 because there is no pMode0.
 		// The prompts fire when this running total hits the exact values listed.
 		for (int i = 1; i < antCategories; i++)
 		{
-			if (PlayerPrefs.HasKey(RuntimeServices.op_Addition("pMode", i)))
+			if (PlayerPrefs.HasKey("pMode" + i))
 			{
-				num += PlayerPrefs.GetInt(RuntimeServices.op_Addition("pMode", i));
+				gamesPlayed += PlayerPrefs.GetInt("pMode" + i);
 			}
 		}
-		switch (num)
+		switch (gamesPlayed)
 		{
 		case 12:
 		case 24:
@@ -1055,7 +1050,7 @@ public class MathGame : MonoBehaviour
 			GameObject.Find("GameFunctions").SendMessage("rate");
 			break;
 		}
-		switch (num)
+		switch (gamesPlayed)
 		{
 		case 20:
 		case 40:
@@ -1063,7 +1058,7 @@ public class MathGame : MonoBehaviour
 			GameObject.Find("GameFunctions").SendMessage("showFanPage");
 			break;
 		default:
-			if (num == 80 || num == 8)
+			if (gamesPlayed == 80 || gamesPlayed == 8)
 			{
 				GameObject.Find("GameFunctions").SendMessage("showFeedback");
 			}
@@ -1073,7 +1068,7 @@ public class MathGame : MonoBehaviour
 
 	public virtual void pressNumPad(GameObject obj)
 	{
-		if (((Object)obj).name == "Button-Clear")
+		if (obj.name == "Button-Clear")
 		{
 			AudioController.Play("ClearButton");
 			clearAnswer();
@@ -1084,8 +1079,8 @@ public class MathGame : MonoBehaviour
 		if (numPadKeystokes < 6)
 		{
 			numPadKeystokes++;
-			stykkeText = RuntimeServices.op_Addition(stykkeText, ((Object)obj).name);
-			answer = RuntimeServices.op_Addition(answer, ((Object)obj).name);
+			stykkeText = stykkeText + obj.name;
+			answer = answer + obj.name;
 			setLabelText(GameMathLabel, stykkeText);
 		}
 	}
@@ -1102,9 +1097,8 @@ public class MathGame : MonoBehaviour
 
 	public virtual void checkAnswer()
 	{
-		bool flag = true;
 		AudioController.Play("Button");
-		if (answer != string.Empty && Stopwatch.startClock == flag)
+		if (answer != string.Empty && Stopwatch.startClock)
 		{
 			if (UnityBuiltins.parseInt(answer) == correctAnswer)
 			{
@@ -1117,8 +1111,8 @@ public class MathGame : MonoBehaviour
 				stopClock();
 				totalTime += Stopwatch.clockTimer;
 				roundActive = false;
-				float num = Mathf.Round(Stopwatch.clockTimer * 10f) / 10f;
-				stykkeText = RuntimeServices.op_Addition(stykkeText, RuntimeServices.op_Addition(RuntimeServices.op_Addition("\nYou answered correct\nin ", num), " seconds!"));
+				float answerTime = Mathf.Round(Stopwatch.clockTimer * 10f) / 10f;
+				stykkeText = stykkeText + "\nYou answered correct\nin " + answerTime + " seconds!";
 				setLabelText(GameMathLabel, string.Empty);
 				setLabelText("MathLabel2", stykkeText);
 				showHideItem("Panel-NumPad", false);
@@ -1170,21 +1164,20 @@ public class MathGame : MonoBehaviour
 
 	public virtual void showButton(string btn, bool show)
 	{
-		GameObject gameObject = GameObject.Find(btn);
+		GameObject myObj = GameObject.Find(btn);
 		if (show)
 		{
-			gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, 0f, gameObject.transform.localPosition.z);
-			gameObject.transform.localScale = new Vector3(0.1f, 0.1f, 1f);
-			GameObject gameObject2 = gameObject;
+			myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, 0f, myObj.transform.localPosition.z);
+			myObj.transform.localScale = new Vector3(0.1f, 0.1f, 1f);
 			Hash hash = new Hash();
-			((Hashtable)hash).Add("scale", Vector3.one);
-			((Hashtable)hash).Add("time", 0.7f);
-			((Hashtable)hash).Add("easetype", "easeOutElastic");
-			iTween.ScaleTo(gameObject2, (Hashtable)(object)hash);
+			hash.Add("scale", Vector3.one);
+			hash.Add("time", 0.7f);
+			hash.Add("easetype", "easeOutElastic");
+			iTween.ScaleTo(myObj, hash);
 		}
 		else
 		{
-			gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, -2000f, gameObject.transform.localPosition.z);
+			myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, -2000f, myObj.transform.localPosition.z);
 		}
 	}
 
@@ -1214,8 +1207,8 @@ public class MathGame : MonoBehaviour
 			{
 				// The time is rounded to 0.1 s before being stored and sent, so both players
 				// compare the same rounded values.
-				float num = Mathf.Round(totalTime * 10f) / 10f;
-				stykkeText = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Results:\n", numCorrectAnswers), " of "), questionsPerGame), " correct."), "\n"), "Total time: "), num), " seconds");
+				float roundedTime = Mathf.Round(totalTime * 10f) / 10f;
+				stykkeText = "Results:\n" + numCorrectAnswers + " of " + questionsPerGame + " correct." + "\n" + "Total time: " + roundedTime + " seconds";
 				setLabelText(GameMathLabel, string.Empty);
 				setLabelText("MathLabel2", stykkeText);
 				showButton("Button-Next-Offset", false);
@@ -1232,34 +1225,32 @@ public class MathGame : MonoBehaviour
 					showHideItem("Panel-myScore", true);
 					if (score > 200)
 					{
-						GameObject gameObject = GameObject.Find("MathGame");
-						GameObject gameObject2 = gameObject;
+						GameObject myObj = GameObject.Find("MathGame");
 						Hash hash = new Hash();
-						((Hashtable)hash).Add("from", 0);
-						((Hashtable)hash).Add("to", score);
-						((Hashtable)hash).Add("time", 1.2f);
-						((Hashtable)hash).Add("onupdate", "onUpdateScoreValue");
-						((Hashtable)hash).Add("oncomplete", "countScoreComplete");
-						((Hashtable)hash).Add("easetype", "easeOutQuad");
-						iTween.ValueTo(gameObject2, (Hashtable)(object)hash);
+						hash.Add("from", 0);
+						hash.Add("to", score);
+						hash.Add("time", 1.2f);
+						hash.Add("onupdate", "onUpdateScoreValue");
+						hash.Add("oncomplete", "countScoreComplete");
+						hash.Add("easetype", "easeOutQuad");
+						iTween.ValueTo(myObj, hash);
 						AudioController.Play("CountScore");
 						yield return new WaitForSeconds(1.5f);
 					}
 					else
 					{
-						setLabelText("Label-myScore", RuntimeServices.op_Addition(string.Empty, score));
+						setLabelText("Label-myScore", string.Empty + score);
 					}
 					if (newHighScore)
 					{
-						GameObject gameObject = GameObject.Find("NewHighScore");
-						gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, 0f, gameObject.transform.localPosition.z);
-						gameObject.transform.localScale = new Vector3(5f, 5f, 1f);
-						GameObject gameObject2 = gameObject;
+						GameObject myObj = GameObject.Find("NewHighScore");
+						myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, 0f, myObj.transform.localPosition.z);
+						myObj.transform.localScale = new Vector3(5f, 5f, 1f);
 						Hash hash = new Hash();
-						((Hashtable)hash).Add("scale", new Vector3(1f, 1f, 1f));
-						((Hashtable)hash).Add("easetype", "easeOutCubic");
-						((Hashtable)hash).Add("time", 0.6f);
-						iTween.ScaleTo(gameObject2, (Hashtable)(object)hash);
+						hash.Add("scale", new Vector3(1f, 1f, 1f));
+						hash.Add("easetype", "easeOutCubic");
+						hash.Add("time", 0.6f);
+						iTween.ScaleTo(myObj, hash);
 					}
 					if (checkRanking())
 					{
@@ -1281,18 +1272,18 @@ public class MathGame : MonoBehaviour
 				if (playMode == 2)
 				{
 					playerCorrectAnswer[curPlayer] = numCorrectAnswers;
-					playerTotalTime[curPlayer] = num;
+					playerTotalTime[curPlayer] = roundedTime;
 					showButton("Button-OK-Offset", true);
 					setLabelText("Button-OK-Offset/Button-OKFinish/Label", "OK");
 				}
 				if (playMode == 3)
 				{
 					playerCorrectAnswer[1] = numCorrectAnswers;
-					playerTotalTime[1] = num;
+					playerTotalTime[1] = roundedTime;
 					showButton("Button-OK-Offset", true);
 					setLabelText("Button-OK-Offset/Button-OKFinish/Label", "OK");
 					PhotonGameControl.commandOut = "gameover";
-					PhotonGameControl.messageOut = RuntimeServices.op_Addition(RuntimeServices.op_Addition(playerCorrectAnswer[1], "|"), playerTotalTime[1]);
+					PhotonGameControl.messageOut = playerCorrectAnswer[1] + "|" + playerTotalTime[1];
 					PhotonGameControlObj.SendMessage("sendStoredMessage");
 					addGamePlays(3);
 				}
@@ -1328,8 +1319,8 @@ public class MathGame : MonoBehaviour
 
 	public virtual void onUpdateScoreValue(float val)
 	{
-		int num = UnityBuiltins.parseInt(val);
-		setLabelText("Label-myScore", RuntimeServices.op_Addition(string.Empty, num));
+		int score = (int)val;
+		setLabelText("Label-myScore", string.Empty + score);
 	}
 
 	public virtual void countScoreComplete()
@@ -1343,7 +1334,7 @@ public class MathGame : MonoBehaviour
 		// Level-up needs all answers correct with a total time under 4 ticks per question, and the
 		// rank stays capped at 5. For example at 2.5 s per tick the 8 answers must take under 80
 		// s.
-		if (numCorrectAnswers == questionsPerGame && !(totalTime >= UnityBuiltins.parseFloat(secondsPerTick * (float)questionsPerGame * 4f)) && myRankings[mathCategoryNum] < 5)
+		if (numCorrectAnswers == questionsPerGame && totalTime < secondsPerTick * questionsPerGame * 4f && myRankings[mathCategoryNum] < 5)
 		{
 			myRankings[mathCategoryNum]++;
 			saveRanking();
@@ -1355,7 +1346,7 @@ public class MathGame : MonoBehaviour
 
 	public virtual void saveRanking()
 	{
-		PlayerPrefs.SetInt(RuntimeServices.op_Addition("Rankings", mathCategoryNum), myRankings[mathCategoryNum]);
+		PlayerPrefs.SetInt("Rankings" + mathCategoryNum, myRankings[mathCategoryNum]);
 		PlayerPrefs.Save();
 	}
 
@@ -1363,9 +1354,9 @@ public class MathGame : MonoBehaviour
 	{
 		for (int i = 0; i < antCategories; i++)
 		{
-			setLabelText(RuntimeServices.op_Addition(RuntimeServices.op_Addition("myScore-Category", i), "/Label"), RuntimeServices.op_Addition(string.Empty, myScore[i]));
+			setLabelText("myScore-Category" + i + "/Label", string.Empty + myScore[i]);
 		}
-		setLabelText("Label-myTotalScore", RuntimeServices.op_Addition(string.Empty, myTotalScore));
+		setLabelText("Label-myTotalScore", string.Empty + myTotalScore);
 	}
 
 	public virtual int getScore()
@@ -1373,19 +1364,18 @@ public class MathGame : MonoBehaviour
 		// The score falls linearly with the average time per question: 0 s gives maxScore, and a
 		// full 12-tick timeout gives 0. For example maxScore 5000, 2.5 s per tick and an average
 		// of 6 s give 5000 − 6·(5000/30) = 4000. The result can be negative.
-		float num = (0f + totalTime) / (float)questionsPerGame;
-		float num2 = (0f + (float)maxScore) / (secondsPerTick * 12f);
-		float num3 = (float)maxScore - num * num2;
-		int num4 = (int)Mathf.Floor(num3);
-		if (num4 > myScore[mathCategoryNum])
+		float avgTime = totalTime / questionsPerGame;
+		float pointsPerSecond = maxScore / (secondsPerTick * 12f);
+		int score = (int)Mathf.Floor(maxScore - avgTime * pointsPerSecond);
+		if (score > myScore[mathCategoryNum])
 		{
 			// The first score in a category is stored without the "new high score" celebration.
 			if (myScore[mathCategoryNum] > 0)
 			{
 				newHighScore = true;
 			}
-			myScore[mathCategoryNum] = num4;
-			PlayerPrefs.SetInt(RuntimeServices.op_Addition("myScore", mathCategoryNum), myScore[mathCategoryNum]);
+			myScore[mathCategoryNum] = score;
+			PlayerPrefs.SetInt("myScore" + mathCategoryNum, myScore[mathCategoryNum]);
 			myTotalScore = 0;
 			for (int i = 0; i < antCategories; i++)
 			{
@@ -1395,7 +1385,7 @@ public class MathGame : MonoBehaviour
 			PlayerPrefs.Save();
 			setScoreLabels();
 		}
-		return num4;
+		return score;
 	}
 
 	public virtual IEnumerator presentNewRating(int lev)
@@ -1404,38 +1394,36 @@ public class MathGame : MonoBehaviour
 		myObj = GameObject.Find("Offset-RatingCategory/Label-Header");
 		myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, 140f, myObj.transform.localPosition.z);
 		myObj.transform.localScale = new Vector3(500f, 5f, 1f);
-		GameObject myObj2 = myObj;
 		Hash hash = new Hash();
-		((Hashtable)hash).Add("scale", new Vector3(56f, 56f, 1f));
-		((Hashtable)hash).Add("easetype", "easeOutCubic");
-		((Hashtable)hash).Add("time", 0.6f);
-		iTween.ScaleTo(myObj2, (Hashtable)(object)hash);
+		hash.Add("scale", new Vector3(56f, 56f, 1f));
+		hash.Add("easetype", "easeOutCubic");
+		hash.Add("time", 0.6f);
+		iTween.ScaleTo(myObj, hash);
 		AudioController.Play("LevelUp");
 		yield return new WaitForSeconds(0.6f);
-		myObj = GameObject.Find(RuntimeServices.op_Addition("Offset-RatingCategory/Rating", lev));
+		myObj = GameObject.Find("Offset-RatingCategory/Rating" + lev);
 		myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, 0f, myObj.transform.localPosition.z);
 		myObj.transform.localScale = new Vector3(5f, 5f, 1f);
-		GameObject myObj3 = myObj;
 		Hash hash2 = new Hash();
-		((Hashtable)hash2).Add("scale", Vector3.one);
-		((Hashtable)hash2).Add("easetype", "easeinQuad");
-		((Hashtable)hash2).Add("time", 0.4f);
-		iTween.ScaleTo(myObj3, (Hashtable)(object)hash2);
+		hash2.Add("scale", Vector3.one);
+		hash2.Add("easetype", "easeinQuad");
+		hash2.Add("time", 0.4f);
+		iTween.ScaleTo(myObj, hash2);
 		yield return new WaitForSeconds(0.4f);
 		Object.Instantiate(holyEffect, new Vector3(0f, 0.75f, -9f), Quaternion.identity);
 	}
 
 	public virtual void hideRatingElements()
 	{
-		GameObject gameObject = null;
-		gameObject = GameObject.Find("Offset-RatingCategory/Label-Header");
-		gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, -2000f, gameObject.transform.localPosition.z);
-		gameObject = GameObject.Find("Offset-RatingCategory/Label-Under");
-		gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, -2000f, gameObject.transform.localPosition.z);
+		GameObject myObj = null;
+		myObj = GameObject.Find("Offset-RatingCategory/Label-Header");
+		myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, -2000f, myObj.transform.localPosition.z);
+		myObj = GameObject.Find("Offset-RatingCategory/Label-Under");
+		myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, -2000f, myObj.transform.localPosition.z);
 		for (int i = 1; i < 6; i++)
 		{
-			gameObject = GameObject.Find(RuntimeServices.op_Addition("Offset-RatingCategory/Rating", i));
-			gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, -2000f, gameObject.transform.localPosition.z);
+			myObj = GameObject.Find("Offset-RatingCategory/Rating" + i);
+			myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, -2000f, myObj.transform.localPosition.z);
 		}
 	}
 
@@ -1443,21 +1431,21 @@ public class MathGame : MonoBehaviour
 	{
 		for (int i = 1; i < players + 1; i++)
 		{
-			playerNames[i] = readLabelText(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Panel-PlayerNames/Input-Player", i), "/Offset/Label"));
+			playerNames[i] = readLabelText("Panel-PlayerNames/Input-Player" + i + "/Offset/Label");
 			// Placeholder or "You" names become "Player N" and are not saved. A new name is saved
 			// only if it is longer than 2 characters, while an existing saved name is always
 			// overwritten.
 			if (playerNames[i] == "Type name here" || playerNames[i] == "You")
 			{
-				playerNames[i] = RuntimeServices.op_Addition("Player ", i);
+				playerNames[i] = "Player " + i;
 			}
-			else if (PlayerPrefs.HasKey(RuntimeServices.op_Addition("Player", i)))
+			else if (PlayerPrefs.HasKey("Player" + i))
 			{
-				PlayerPrefs.SetString(RuntimeServices.op_Addition("Player", i), playerNames[i]);
+				PlayerPrefs.SetString("Player" + i, playerNames[i]);
 			}
 			else if (playerNames[i].Length > 2)
 			{
-				PlayerPrefs.SetString(RuntimeServices.op_Addition("Player", i), playerNames[i]);
+				PlayerPrefs.SetString("Player" + i, playerNames[i]);
 			}
 		}
 		PlayerPrefs.Save();
@@ -1474,29 +1462,29 @@ public class MathGame : MonoBehaviour
 
 	public virtual void setLabelText(string objectName, string myText)
 	{
-		UILabel uILabel = null;
-		GameObject gameObject = null;
-		gameObject = GameObject.Find(objectName);
-		uILabel = (object)gameObject.GetComponent("UILabel") as UILabel;
-		uILabel.text = myText;
+		UILabel myLabel = null;
+		GameObject labelObj = null;
+		labelObj = GameObject.Find(objectName);
+		myLabel = labelObj.GetComponent("UILabel") as UILabel;
+		myLabel.text = myText;
 	}
 
 	public virtual string readLabelText(string objectName)
 	{
-		UILabel uILabel = null;
-		GameObject gameObject = null;
-		gameObject = GameObject.Find(objectName);
-		uILabel = (object)gameObject.GetComponent("UILabel") as UILabel;
-		return uILabel.text;
+		UILabel myLabel = null;
+		GameObject labelObj = null;
+		labelObj = GameObject.Find(objectName);
+		myLabel = labelObj.GetComponent("UILabel") as UILabel;
+		return myLabel.text;
 	}
 
 	public virtual bool readInputFieldFocus(string objectName)
 	{
-		UIInput uIInput = null;
-		GameObject gameObject = null;
-		gameObject = GameObject.Find(objectName);
-		uIInput = (object)gameObject.GetComponent("UIInput") as UIInput;
-		return uIInput.selected;
+		UIInput myInput = null;
+		GameObject inputObj = null;
+		inputObj = GameObject.Find(objectName);
+		myInput = inputObj.GetComponent("UIInput") as UIInput;
+		return myInput.selected;
 	}
 
 	public virtual IEnumerator colorFlash(string objectName, Color col, float pause)
@@ -1510,27 +1498,27 @@ public class MathGame : MonoBehaviour
 			UISprite sp = null;
 			GameObject myObj = null;
 			myObj = GameObject.Find(objectName);
-			sp = (object)myObj.GetComponent("UISprite") as UISprite;
-			color = ((UIWidget)sp).color;
-			((UIWidget)sp).color = col;
+			sp = myObj.GetComponent("UISprite") as UISprite;
+			color = sp.color;
+			sp.color = col;
 			yield return new WaitForSeconds(pause);
-			((UIWidget)sp).color = color;
+			sp.color = color;
 			colorFlashObject = string.Empty;
 		}
 	}
 
 	public virtual void showHideItem(string item, bool show)
 	{
-		GameObject gameObject = GameObject.Find(item);
+		GameObject myObj = GameObject.Find(item);
 		if (show)
 		{
 			// Elements are hidden by moving them to y = -2000 and shown by moving them back to y =
 			// 0, not by deactivating them. This way GameObject.Find can still locate them.
-			gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, 0f, gameObject.transform.localPosition.z);
+			myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, 0f, myObj.transform.localPosition.z);
 		}
 		else
 		{
-			gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, -2000f, gameObject.transform.localPosition.z);
+			myObj.transform.localPosition = new Vector3(myObj.transform.localPosition.x, -2000f, myObj.transform.localPosition.z);
 		}
 	}
 
