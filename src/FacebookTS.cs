@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Boo.Lang.Runtime;
 using Prime31;
 
 /// <summary>
@@ -38,7 +37,7 @@ public class FacebookTS : MonoBehaviour
 			Debug.LogError("twitterConsumerSecret is NOT present");
 		}
 		// The path is built but not read anywhere in this class.
-		pathToImage = RuntimeServices.op_Addition(Application.persistentDataPath, "/fbicon.png");
+		pathToImage = Application.persistentDataPath + "/fbicon.png";
 	}
 	
 	public virtual void Start()
@@ -95,7 +94,7 @@ public class FacebookTS : MonoBehaviour
 	
 	public virtual void completionHandler(string error, object result)
 	{
-		if (!RuntimeServices.EqualityOperator(error, null))
+		if (error != null)
 		{
 			Debug.LogError(error);
 		}
@@ -111,9 +110,7 @@ public class FacebookTS : MonoBehaviour
 		// Saved immediately so the count survives the app being killed.
 		PlayerPrefs.SetInt("socialPostCount", socialPostCount);
 		PlayerPrefs.Save();
-		string msg = RuntimeServices.op_Addition(
-			RuntimeServices.op_Addition("You have successfully posted to ", social),
-			".");
+		string msg = "You have successfully posted to " + social + ".";
 		EtceteraAndroid.showAlert(social, msg, "OK");
 	}
 	
@@ -152,20 +149,14 @@ public class FacebookTS : MonoBehaviour
 	
 	public virtual void doFacebookLogin()
 	{
-		string[] strArray1 = new string[1];
-		strArray1[0] = "friends_online_presence";
-		FacebookAndroid.loginWithReadPermissions(strArray1);
+		FacebookAndroid.loginWithReadPermissions(new string[] { "friends_online_presence" });
 	}
 	
 	public virtual void fbPostMessage()
 	{
 		Dictionary<string, string> parameters = new Dictionary<string, string>();
 		parameters.Add("link", "http://pinwheelstudio.example");
-		parameters.Add("picture", RuntimeServices.op_Addition(
-			RuntimeServices.op_Addition(
-				"http://pinwheelstudio.example/fb/",
-				GameFunctions.iTunesID),
-			".jpg"));
+		parameters.Add("picture", "http://pinwheelstudio.example/fb/" + GameFunctions.iTunesID + ".jpg");
 		parameters.Add("name", GameFunctions.gameName);
 		parameters.Add("caption", "by PinwheelStudio.example");
 		parameters.Add("description", socialMessage);
@@ -174,9 +165,7 @@ public class FacebookTS : MonoBehaviour
 	
 	public virtual void reAuthFB()
 	{
-		string[] strArray1 = new string[1];
-		strArray1[0] = "publish_actions";
-		FacebookAndroid.reauthorizeWithPublishPermissions(strArray1, FacebookSessionDefaultAudience.Friends);
+		FacebookAndroid.reauthorizeWithPublishPermissions(new string[] { "publish_actions" }, FacebookSessionDefaultAudience.Friends);
 	}
 	
 	public virtual void doTwitter(string msg)
@@ -231,11 +220,11 @@ public class FacebookTS : MonoBehaviour
 	
 	public virtual IEnumerator facebookLoginFailed(string error)
 	{
-		Debug.Log(RuntimeServices.op_Addition("Facebook login failed: ", error));
+		Debug.Log("Facebook login failed: " + error);
 		// Only this error text is retried. loginRetry is never reset, so one retry is made in the
 		// object's lifetime: the first failure makes it 1 and the retry runs, the second makes it
 		// 2 and stops.
-		if (RuntimeServices.EqualityOperator(error, "Unknown Error"))
+		if (error == "Unknown Error")
 		{
 			loginRetry++;
 			if (loginRetry < 2)
@@ -249,7 +238,7 @@ public class FacebookTS : MonoBehaviour
 	
 	public virtual void facebookDialogCompleted(string url)
 	{
-		Debug.Log(RuntimeServices.op_Addition("facebookDialogCompleted: ", url));
+		Debug.Log("facebookDialogCompleted: " + url);
 		// The dialog counts as a post whenever it completes with a URL.
 		addSocialPostCount("Facebook");
 		trackEvent("FB_PostSuccess");
@@ -257,23 +246,23 @@ public class FacebookTS : MonoBehaviour
 	
 	public virtual void facebookDialogFailed(string error)
 	{
-		Debug.Log(RuntimeServices.op_Addition("facebookDialogFailed: ", error));
+		Debug.Log("facebookDialogFailed: " + error);
 		trackEvent("FB_PostFail");
 	}
 	
 	public virtual void facebookRestRequestCompleted(object succeedObject)
 	{
-		Debug.Log(RuntimeServices.op_Addition("facebookRestRequestCompleted did succeed: ", succeedObject));
+		Debug.Log("facebookRestRequestCompleted did succeed: " + succeedObject);
 	}
 	
 	public virtual void facebookRestRequestFailed(string action)
 	{
-		Debug.Log(RuntimeServices.op_Addition("facebookRestRequestFailed failed: ", action));
+		Debug.Log("facebookRestRequestFailed failed: " + action);
 	}
 	
 	public virtual void facebookComposerCompleted(bool didSucceed)
 	{
-		Debug.Log(RuntimeServices.op_Addition("facebookComposerCompleted did succeed: ", didSucceed));
+		Debug.Log("facebookComposerCompleted did succeed: " + didSucceed);
 		if (didSucceed)
 		{
 			addSocialPostCount("Facebook");
@@ -294,18 +283,18 @@ public class FacebookTS : MonoBehaviour
 	
 	public virtual void facebookReauthorizationFailed(string error)
 	{
-		Debug.Log(RuntimeServices.op_Addition("facebookReauthorizationFailed: ", error));
+		Debug.Log("facebookReauthorizationFailed: " + error);
 	}
 	
 	public virtual void loginDidSucceedEvent(string username)
 	{
-		Debug.Log(RuntimeServices.op_Addition("loginDidSucceedEvent.  username: ", username));
+		Debug.Log("loginDidSucceedEvent.  username: " + username);
 		twitterPostMessage();
 	}
 	
 	public virtual void loginDidFailEvent(string error)
 	{
-		Debug.Log(RuntimeServices.op_Addition("loginDidFailEvent. error: ", error));
+		Debug.Log("loginDidFailEvent. error: " + error);
 	}
 	
 	public virtual void requestSucceededEvent(object response)
@@ -317,7 +306,7 @@ public class FacebookTS : MonoBehaviour
 	
 	public virtual void requestFailedEvent(string error)
 	{
-		Debug.Log(RuntimeServices.op_Addition("requestFailedEvent. error: ", error));
+		Debug.Log("requestFailedEvent. error: " + error);
 	}
 	
 	public virtual void twitterInitializedEvent()

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Boo.Lang.Runtime;
 
 /// <summary>
 /// Wraps the Android interstitial calls; the ad is cached once in Start and again after each one
@@ -22,11 +21,11 @@ public class tsChartBoost : MonoBehaviour
 	public virtual void Start()
 	{
 		// Empty credentials are only logged, and init below still runs with them.
-		if (RuntimeServices.EqualityOperator(appSignature_android, string.Empty))
+		if (appSignature_android == string.Empty)
 		{
 			Debug.LogError("var appSignature er ikke utfyllt!!");
 		}
-		if (RuntimeServices.EqualityOperator(appId_android, string.Empty))
+		if (appId_android == string.Empty)
 		{
 			Debug.LogError("var appId er ikke utfyllt!!");
 		}
@@ -63,7 +62,7 @@ public class tsChartBoost : MonoBehaviour
 	
 	public virtual void didFinishInterstitialEvent(string param)
 	{
-		Debug.Log(RuntimeServices.op_Addition("didFinishInterstitialEvent: ", param));
+		Debug.Log("didFinishInterstitialEvent: " + param);
 		adAction = param;
 		// Caches the next ad right after one closes, so the following call to showChartBoost can
 		// succeed once the cache event arrives.

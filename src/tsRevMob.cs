@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Boo.Lang.Runtime;
 
 /// <summary>
 /// Wraps RevMob full-screen ads and notifications; ad results are passed on to the AdController
@@ -20,7 +19,7 @@ public class tsRevMob : MonoBehaviour
 	{
 		APP_IDS["IOS"] = appId_ios;
 		APP_IDS["Android"] = appId_android;
-		if (RuntimeServices.EqualityOperator(appId_android, string.Empty))
+		if (appId_android == string.Empty)
 		{
 			Debug.LogError("RevMob: var appId er ikke utfyllt!!");
 		}
@@ -50,7 +49,7 @@ public class tsRevMob : MonoBehaviour
 	public virtual void OnApplicationFocus()
 	{
 		// Focus can arrive before Start has created the session, hence the null check.
-		if (!RuntimeServices.EqualityOperator(revmob, null))
+		if (revmob != null)
 		{
 			revmob.OpenNotification();
 		}

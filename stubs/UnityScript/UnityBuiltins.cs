@@ -8,10 +8,6 @@ namespace UnityScript.Lang
 	{
 		public static int parseInt(string value) => int.Parse(value, CultureInfo.InvariantCulture);
 
-		public static int parseInt(float value) => (int)value;
-
 		public static float parseFloat(string value) => float.Parse(value, CultureInfo.InvariantCulture);
-
-		public static float parseFloat(float value) => value;
 	}
 }
