@@ -107,7 +107,7 @@ public class AdController : MonoBehaviour
 		int good_end = 0;
 		int ctmp = 0;
 		string asNetworkConfigText;
-		float tmp;
+		float cachedVersion;
 		
 		tsChartBoost = GameObject.Find("tsChartBoost");
 		tsRevMob = GameObject.Find("tsRevMob");
@@ -134,10 +134,10 @@ public class AdController : MonoBehaviour
 			// default text ensures. Text starting directly with "||MYVER:" counts as invalid here.
 			if ( good_start > 0 ) { // block exists, check version number
 				good_end = asNetworkConfigText.IndexOf("||", good_start+8);
-				tmp = UnityBuiltins.parseFloat( asNetworkConfigText.Substring(good_start+8, good_end-good_start-8) );
+				cachedVersion = UnityBuiltins.parseFloat( asNetworkConfigText.Substring(good_start+8, good_end-good_start-8) );
 				// The cache is replaced only when the built-in version is newer; an equal or newer
 				// cached version is kept and used.
-				if ( myVersion > tmp ) { // only update if local version is old
+				if ( myVersion > cachedVersion ) { // only update if local version is old
 					PlayerPrefs.SetString("configText", configText); // local store original text
 					dirty = true;
 					myDebug("configText: nyere versjon (default) er oppdaget, gammel lagret overskrives med ny");

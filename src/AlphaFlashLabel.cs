@@ -36,14 +36,14 @@ public bool enable = true;
 				// second, or about 6.7 per frame at 60 fps.
 				tmpVal = tmpVal + (Time.deltaTime * 50 * speed);
 				// If upper is 255 or more, the value holds at 255 and the pulse stalls there.
-				if(!(tmpVal <= 255)) { tmpVal = 255; }
-				if(!(tmpVal <= upper)) { dir = !dir; }
+				if(tmpVal > 255) { tmpVal = 255; }
+				if(tmpVal > upper) { dir = !dir; }
 			}
 			else
 			{
 				tmpVal = tmpVal - (Time.deltaTime * 50 * speed);
-				if(!(tmpVal >= 0)) { tmpVal = 0; }
-				if(!(tmpVal >= lower)) { dir = !dir; }
+				if(tmpVal < 0) { tmpVal = 0; }
+				if(tmpVal < lower) { dir = !dir; }
 			}
 			changeAlpha(tmpVal);
 		}

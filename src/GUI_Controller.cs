@@ -460,9 +460,9 @@ public class GUI_Controller : MonoBehaviour {
 		// player count stay hidden.
 		for(i=1; i<5; i++) {
 			myObj = GameObject.Find("Panel-MultiplayResults/Winner"+i);
-			int newY=1000;
+			int newX=1000;
 			Vector3 myVector = myObj.transform.localPosition;
-			myVector.x = newY;
+			myVector.x = newX;
 			myObj.transform.localPosition = myVector;
 		}
 		
@@ -587,7 +587,7 @@ public class GUI_Controller : MonoBehaviour {
 		GameObject menuObj = null;
 		// GameObject.Find returns only active objects, and panels are never deactivated here, only
 		// moved. A wrong name makes menuObj null, and the next line throws.
-		menuObj = GameObject.Find(toMenu) as GameObject;
+		menuObj = GameObject.Find(toMenu);
 		activeMenu=menuObj;
 		activeMenuString=toMenu;
 		
